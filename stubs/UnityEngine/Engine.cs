@@ -160,7 +160,7 @@ namespace UnityEngine
         static List<MonoBehaviour> Behaviours() => objects.Where(g => g.activeInHierarchy)
             .SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
 
-        internal static IEnumerable<CapsuleCollider> Colliders() =>
+        internal static List<CapsuleCollider> Colliders() =>
             objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<CapsuleCollider>()).ToList();
 
         static void Call(object target, string method, params object[] arguments) =>
@@ -168,7 +168,7 @@ namespace UnityEngine
 
         static void Triggers()
         {
-            List<CapsuleCollider> colliders = Colliders().ToList();
+            List<CapsuleCollider> colliders = Colliders();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             foreach (CapsuleCollider body in colliders.Where(c => c.GetComponent<Rigidbody>() != null))
                 foreach (CapsuleCollider other in colliders)
