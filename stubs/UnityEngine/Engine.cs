@@ -157,11 +157,11 @@ namespace UnityEngine
             PlayerPrefs.Forget();
         }
 
-        static List<MonoBehaviour> Behaviours() => objects.Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
+        static List<T> Active<T>() => objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
 
-        internal static List<CapsuleCollider> Colliders() =>
-            objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<CapsuleCollider>()).ToList();
+        static List<MonoBehaviour> Behaviours() => Active<MonoBehaviour>().Where(b => b.enabled).ToList();
+
+        internal static List<CapsuleCollider> Colliders() => Active<CapsuleCollider>();
 
         static void Call(object target, string method, params object[] arguments) =>
             target.GetType().GetMethod(method, Members)?.Invoke(target, arguments);
