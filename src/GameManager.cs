@@ -129,6 +129,7 @@ public class GameManager : MonoBehaviour
 
         Player_Controller.instance._transform.localScale = Vector3.one;
         Player_Controller.instance.running_speed = 5f;
+        Player_Controller.instance.node = 0;
         Player_Controller.instance.current_piece = null;
 		Player_Controller.instance.current_piece = TrackPool.instance.GetStartPiece(Vector3.zero);
 		Player_Controller.instance._transform.position = Player_Controller.instance.current_piece.StartNode.transform.position;

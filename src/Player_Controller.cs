@@ -49,14 +49,14 @@ public class Player_Controller : MonoBehaviour
         {
             // Hiding is delayed for running_speed_cap / running_speed seconds, so the piece stays
             // visible longer at low speed. For example, 60 / 5 gives 12 s, and at the cap it gives
-            // 1 s.
-            StartCoroutine(DeactivateTrackPiece(col.transform.parent.gameObject));
+            // 1 s. TrackPool runs the delay, so the ball's StopAllCoroutines on a resume leaves it
+            // running and TrackPool.Reset drops it.
+            TrackPool.instance.StartCoroutine(DeactivateTrackPiece(col.transform.parent.gameObject));
         }
         else
         {
             // Any other tagged trigger is lethal, but only while playing, so hits while idle or
-            // dead are ignored. StopAllCoroutines ends the idle pulse and any pending piece
-            // deactivations.
+            // dead are ignored. StopAllCoroutines ends the idle pulse.
             if (GameManager.instance.gameState == GameState.playing)
             {
                 GameManager.instance.gameState = GameState.dead;
@@ -150,8 +150,7 @@ public class Player_Controller : MonoBehaviour
                             if (nextPiece.NextPath == null)
                             {
                                 PiecePrefab pi = TrackPool.instance.GetNextPiece(nextPiece, false);
-                                // GetNextPiece loops until it finds a piece, so in practice this
-                                // check only guards the following GetComponent.
+                                // GetNextPiece returns null when no compatible piece is free.
                                 if(pi != null)
                                 {
                                     nextPiece.NextPath = pi.transform;

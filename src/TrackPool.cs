@@ -93,8 +93,8 @@ public class TrackPool : MonoBehaviour
 
     public PiecePrefab GetNextPiece(PiecePrefab currentPiece, bool Extension_Path)
     {
-        // The time and limit values are never read. The loop has no cap, so if no compatible piece
-        // is inactive it never ends.
+        // The time value is never read. If no compatible piece is inactive, the walk below gives up
+        // after one pass over the pool and null is returned.
         float time = Time.realtimeSinceStartup;
 
         PiecePrefab choosenPiece = null;
@@ -113,10 +113,14 @@ public class TrackPool : MonoBehaviour
                 rnd = Random.Range(1, TrackPieces.Count - 1);
                 ready = false;
                 // This steps forward from the random start until it finds an inactive piece whose
-                // type may follow the current one. If none exists, this inner loop never ends.
+                // type may follow the current one, at most once around the pool.
                 while (!ready)
                 {
                     ready = true;
+                    if (++limit > TrackPieces.Count)
+                    {
+                        return null;
+                    }
 
                     if (rnd < TrackPieces.Count - 1)
                     {

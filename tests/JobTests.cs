@@ -111,8 +111,11 @@ public class JobTests
         Assert.True(Until(() => (Ball._transform.position - deactivate.transform.position).magnitude < reach));
         int delay = (int)(Ball.running_speed_cap / Ball.running_speed * 60);
         TrackPool.instance.Frozen = true;
+        Scene.Escape();
+        Scene.Tap();
+        Assert.Equal(GameState.playing, Game.gameState);
 
-        Scene.Play(delay - 2, false);
+        Scene.Play(delay - 6, false);
         Assert.True(Pieces[0].gameObject.activeSelf);
         Scene.Play(3, false);
         Assert.False(Pieces[0].gameObject.activeSelf);
@@ -138,6 +141,7 @@ public class JobTests
         Assert.True(Until(() => Game.gameState == GameState.idle, 30));
         Assert.Equal("High Score: " + score, Game.highScoreLabel.text);
         Assert.Same(Pieces[0], Ball.current_piece);
+        Assert.Equal(0, Ball.node);
         Assert.Equal(Vector3.zero, Ball._transform.position);
     }
 

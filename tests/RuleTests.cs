@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static Play;
@@ -29,6 +30,10 @@ public class RuleTests
             // A piece may follow when it enters heading the way the current one exits.
             Assert.Equal(Enum.GetValues<TrackType>().Where(t => Heading(t, 0) == Heading(type, 1)).Order(), chosen.Order());
         }
+
+        // With every piece active, none is left to follow: null, not a search without end.
+        Pieces.ForEach(p => p.gameObject.SetActive(true));
+        Assert.True(Task.Run(() => Assert.Null(TrackPool.instance.GetNextPiece(Pieces[0], false))).Wait(5000));
     }
 
     static string Heading(TrackType type, int exit)
