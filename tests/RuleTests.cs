@@ -11,7 +11,7 @@ using static Play;
 public class RuleTests
 {
     [Fact]
-    public void GetNextPiece_FollowsTheCompatibilityTableForEveryType()
+    public async Task GetNextPiece_FollowsTheCompatibilityTableForEveryType()
     {
         Launch();
         foreach (TrackType type in Enum.GetValues<TrackType>())
@@ -33,7 +33,9 @@ public class RuleTests
 
         // With every piece active, none is left to follow: null, not a search without end.
         Pieces.ForEach(p => p.gameObject.SetActive(true));
-        Assert.True(Task.Run(() => Assert.Null(TrackPool.instance.GetNextPiece(Pieces[0], false))).Wait(5000));
+        Task<PiecePrefab> search = Task.Run(() => TrackPool.instance.GetNextPiece(Pieces[0], false));
+        Assert.Same(search, await Task.WhenAny(search, Task.Delay(5000)));
+        Assert.Null(await search);
     }
 
     static string Heading(TrackType type, int exit)
